@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using GARVERA.UnitInfo.Helper;
+using System.Reflection;
+using GARVERA.UnitInfo.Entity;
+
+namespace GARVERA.UnitInfo
+{
+    public partial class UnitInfoHelper : UnitInfoExtHelper, IDisposable
+    {
+        /**
+         * /// <para name="Featrue"> Callback Function with value can bypass default exclude list. False = Skip, True = Enfoce Query. </para>
+         * 
+         * **/
+
+        private static readonly Lazy<UnitInfoHelper> DefaultInstance = new Lazy<UnitInfoHelper>(() => new UnitInfoHelper());
+        /// <summary>
+        /// Shared instance created on first use; the constructor runs collector registration and
+        /// file extraction once.
+        /// </summary>
+        public static UnitInfoHelper Default => DefaultInstance.Value;
+        public UnitDataSet UnitInfo { get; private set; }
+        readonly string DllDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+        private readonly Action<string> OutputInfoHandler;
+        private Action DisposeHanlder;
+        public UnitInfoHelper()
+        {
+            // The data set must exist before the Init methods, which assign their subsections into
+            // it.
+            this.UnitInfo = new UnitDataSet();
+            InitSWInfoSet();
+            InitHWInfoSet();
+            InitExtraInfo();
+            //Extract DLL files
+            ResourceHelper.ExtractFiles();
+        }
+        public UnitInfoHelper(Action<string> LogHanlder) : this()
+        {
+            OutputInfoHandler += LogHanlder;
+        }
+        private List<Action> CollectorSet = new List<Action>();
+        private string DefaultExcludeList { get; set; } = "";
+        private void AppendToDefaultExcludeList(string Featrue)
+        {
+            // Names are joined with a trailing ';', so splitting the list gives an empty entry as
+            // well.
+            DefaultExcludeList += Featrue + ";";
+        }
+        public UnitDataSet GetInfo() =>
+            GetInfo(null, false, false);
+        public UnitDataSet GetInfo(Dictionary<string, bool> Featrue, bool StrictMode, bool SuppressExp)
+        {
+            Dictionary<string, bool> FeatrueEx = Featrue ?? new Dictionary<string, bool>();
+            // Default exclusions become false entries unless the caller already set that name, so
+            // a caller's true overrides them.
+            DefaultExcludeList.Split(';')?.ToList().ForEach(x =>
+            {
+                if (!FeatrueEx.ContainsKey(x))
+                    FeatrueEx[x] = false;
+            });
+            foreach (Action x in CollectorSet)
+            {
+                try
+                {
+                    var name = x.Method.Name;
+                    // Runs a collector when its name is mapped to true, or when it is unmapped and
+                    // StrictMode is off. In strict mode only names set to true run.
+                    if ((FeatrueEx.ContainsKey(name) && FeatrueEx[name]) ||
+                        !FeatrueEx.ContainsKey(name) && !StrictMode)
+                    {
+                        OutputInfoHandler?.Invoke("Invoke InfoQuery Function: " + name);
+                        x?.Invoke();
+                    }
+                    else
+                    {
+                        OutputInfoHandler?.Invoke("Invoke InfoQuery Function: " + name + " - Skip");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    OutputInfoHandler?.Invoke($"{ex.StackTrace}, {ex.Message}, {ex}");
+                    // Errors are always logged. Rethrown only when SuppressExp is true, so the
+                    // flag works opposite to its name, and rethrowing this way loses the original
+                    // stack. When false, the remaining collectors still run.
+                    if (SuppressExp) throw ex;
+                }
+            }
+            return this.UnitInfo;
+        }
+        public void Dispose()
+        {
+            DisposeHanlder?.Invoke();
+        }
+        void RegCollectorHandlderDelegate(Action InfoCollector)
+        {
+            if (InfoCollector == null)
+                return;
+            // Duplicate delegates are ignored, so a method registered twice runs once.
+            if (!CollectorSet.Contains(InfoCollector))
+                CollectorSet.Add(InfoCollector);
+        }
+        void RegDisposeHanlderDelegate(Action DispHanlder) =>
+            DisposeHanlder += DispHanlder;
+
+    }
+}
