@@ -89,6 +89,17 @@ namespace GARVERA.UnitInfo
         }
         void Query_SW_FWInfo()
         {
+            QueryInfo("Win32_PnPSignedDriver", Mo =>
+            {
+                if (Mo?["DeviceClass"]?.ToString() != "FIRMWARE")
+                    return;
+                this.UnitInfo.product_software_subject.fw_info.Add(new SWInfoBase()
+                {
+                    name = Mo["DeviceName"]?.ToString() ?? "",
+                    version = Mo["DriverVersion"]?.ToString() ?? "",
+                    vendor = Mo["Manufacturer"]?.ToString() ?? ""
+                });
+            });
         }
         void Query_SW_BIOSECInfo()
         {

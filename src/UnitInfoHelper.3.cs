@@ -81,10 +81,9 @@ namespace GARVERA.UnitInfo
                 catch (Exception ex)
                 {
                     OutputInfoHandler?.Invoke($"{ex.StackTrace}, {ex.Message}, {ex}");
-                    // Errors are always logged. Rethrown only when SuppressExp is true, so the
-                    // flag works opposite to its name, and rethrowing this way loses the original
-                    // stack. When false, the remaining collectors still run.
-                    if (SuppressExp) throw ex;
+                    // Errors are always logged. With SuppressExp the remaining collectors still
+                    // run; without it the exception reaches the caller with its stack.
+                    if (!SuppressExp) throw;
                 }
             }
             return this.UnitInfo;

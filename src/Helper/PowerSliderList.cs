@@ -7,10 +7,9 @@ namespace GARVERA.UnitInfo.Helper
     public class PowerSliderList : IEnumerable<PowerSlider>
     {
         /// <summary>
-        /// The setter inserts rather than replaces: assigning at an index shifts later entries up
-        /// one and grows the list, so index positions such as 2 and 3 move.
+        /// The setter replaces the entry at the index, so positions such as 2 and 3 stay.
         /// </summary>
-        public PowerSlider this[int index] { get { return _PowerSlider[index]; }set { _PowerSlider.Insert(index, value); } }
+        public PowerSlider this[int index] { get { return _PowerSlider[index]; }set { _PowerSlider[index] = value; } }
         private readonly List<PowerSlider> _PowerSlider = new List<PowerSlider>();
 
         private PowerSlider _BetterSaver = null;
