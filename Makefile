@@ -1,5 +1,5 @@
 # make test: builds everything (stand-ins, library, example, tests) and runs the tests under mono.
-# make example: runs the example against stubs/machine.ini.
+# make example: runs the example against stubs/machine.ini and the registry seed in stubs/registry.
 NUGET := $(shell dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 XUNIT := $(NUGET)/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 
@@ -18,5 +18,6 @@ test: build
 example:
 	dotnet build example/Example.csproj
 	tmp=$$(mktemp -d) && mkdir -p $$tmp/machine $$tmp/home/.mono/registry && \
+	cp -r stubs/registry/LocalMachine $$tmp/machine/ && \
 	UNITINFO_MACHINE=$(CURDIR)/stubs/machine.ini MONO_REGISTRY_PATH=$$tmp/machine HOME=$$tmp/home mono example/bin/Debug/net48/Example.exe; \
 	rc=$$?; rm -rf $$tmp; exit $$rc

@@ -11,4 +11,10 @@ public class ExtraTests
         Assert.Equal(("20W0003QUS", "LENOVO_MT_20W0", "PF2ABCDE", "ThinkPad T14"),
             (extra.product_model, extra.product_sku, extra.product_sn, extra.product_name));
     }
+
+    [Fact]
+    public void TjMax_reads_the_native_value_when_mapped()
+    {
+        Assert.Equal(100, Machine.Run("[UnitInfoExt]\nTjMax=100\n", "Query_Ext_TjMax").test_machine_setting.cpu_tjmax);
+    }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.Win32;
 using System.Net.NetworkInformation;
 using GARVERA.UnitInfo.Entity;
 using Xunit;
@@ -95,5 +96,61 @@ public class HardwareTests
         var hdd = hw.disk_info[1];
         Assert.Equal(("Seagate", StorageType.HDD, StorageInterface.SATA, IsPrimeStorage.No, 5400),
             (hdd.vendor, hdd.disk_type_key, hdd.device_interface_key, hdd.location, hdd.disk_prm));
+    }
+
+    [Fact]
+    public void BatteryInfo_reads_every_battery()
+    {
+        var batteries = Machine.Run("[Battery]\nManufacture=SMP\nName=5B10W51867\nChemistry=LiP\nDesignedCapacity=50500\nFullChargedCapacity=48120\n" +
+            "[Battery]\nManufacture=Sunwoda\nName=L20M3P71\nChemistry=LiON\nDesignedCapacity=45000\nFullChargedCapacity=44010\n",
+            "Query_HW_BatteryInfo").product_hardware_subject.battery_info;
+        Assert.Equal(2, batteries.Count);
+        Assert.Equal(("SMP", "5B10W51867", "LiP", 50500, 48120), (batteries[0].vendor, batteries[0].name, batteries[0].chemistry,
+            batteries[0].design_capacity, batteries[0].full_charged_capacity));
+        Assert.Equal(("Sunwoda", 44010), (batteries[1].vendor, batteries[1].full_charged_capacity));
+    }
+
+    [Fact]
+    public void MonitorInfo_reads_each_adapter_monitor_with_its_EDID()
+    {
+        const string Class = "{4d36e96e-e325-11ce-bfc1-08002be10318}";
+        var model = Registry.LocalMachine.CreateSubKey("SYSTEM\\CurrentControlSet\\Enum\\DISPLAY\\LEN40A0");
+        model.CreateSubKey("5&other").SetValue("Driver", Class + "\\0009");
+        var instance = model.CreateSubKey("4&1fd5d9c&0&uid265988");
+        instance.SetValue("Driver", Class + "\\0001");
+        var edid = new byte[128];
+        edid[21] = 31;
+        edid[22] = 17;
+        instance.CreateSubKey("Device Parameters").SetValue("EDID", edid);
+        string Display(string adapter, string id, string removable, string mode) =>
+            $"[Display]\nAdapter={adapter}\nAdapterString=GPU\nMonitor=Monitor {id}\nDeviceID=MONITOR\\{id}\\{Class}\\0001\nRemovable={removable}\n{mode}\n";
+        var lcds = Machine.Run(Display("\\\\.\\DISPLAY1", "LEN40A0", "False", "Width=1920\nHeight=1080\nFrequency=60") +
+            Display("\\\\.\\DISPLAY2", "DELA0FE", "True", "Width=2560\nHeight=1440\nFrequency=75"),
+            "Query_HW_MonitorInfo").product_hardware_subject.lcd_info;
+        Assert.Equal(2, lcds.Count);
+        var builtin = lcds[0];
+        Assert.Equal(("LEN", "Monitor LEN40A0", "DISPLAY\\LEN40A0\\4&1fd5d9c&0&uid265988", 13.9, 31, 17, "1920*1080", 60, LCDLocation.BUILTIN),
+            (builtin.vendor, builtin.device_description, builtin.device_instanced_path, builtin.lcd_size, builtin.lcd_physical_width,
+            builtin.lcd_physical_height, builtin.lcd_resolution, builtin.lcd_frequency, builtin.location));
+        var external = lcds[1];
+        Assert.Equal(("DEL", "", 0.0, "2560*1440", 75, LCDLocation.EXTERNAL),
+            (external.vendor, external.device_instanced_path, external.lcd_size, external.lcd_resolution, external.lcd_frequency, external.location));
+    }
+
+    [Fact]
+    public void DisplayInfo_GPUZ_replaces_the_PNP_display_entries_with_the_dump()
+    {
+        string Card(string vendorId, string deviceId, string memory) =>
+            $"[GPU-Z]\nvendor=V{vendorId}\ncardname=Card {deviceId}\nvendorid={vendorId}\ndeviceid={deviceId}\nsubsysid=380A\nsubvendorid=17AA\n" +
+            $"memsize={memory}\nmemvendor=Samsung\nclockgpudefault=1395\nclockgpuboostdefault=1575\nmembuswidth=64\nmembandwidth=80.5\n";
+        var gpus = Machine.Run(Pnp("Display", "PCI\\VEN_8086&DEV_9A49\\3&1158") + "[UnitInfoExt]\nUMA_HWID=PCI\\VEN_8086&DEV_9A49\n" +
+            Card("8086", "9A49", "128") + Card("10DE", "1F9D", "2048"),
+            "Query_HW_EnumPNPDevice", "Query_HW_DisplayInfo_GPUZ").product_hardware_subject.gpu_info;
+        Assert.Equal(2, gpus.Count);
+        var uma = gpus[0];
+        Assert.Equal(("V8086", "Card 9A49", "PCI\\VEN_8086&DEV_9A49&SUBSYS_380A17AA", 128, "Samsung", GPUType.UMA, 1575, 1395, 64, 80.5),
+            (uma.vendor, uma.device_description, uma.device_instanced_path, uma.vram_size, uma.vram, uma.gpu_location_key,
+            uma.gpu_boost_frequence, uma.gpu_frequence, uma.gpu_bus_width, uma.gpu_band_width));
+        Assert.Equal(("PCI\\VEN_10DE&DEV_1F9D&SUBSYS_380A17AA", GPUType.NVIDIA), (gpus[1].device_instanced_path, gpus[1].gpu_location_key));
     }
 }
