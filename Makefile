@@ -18,6 +18,6 @@ test: build
 example:
 	dotnet build example/Example.csproj
 	tmp=$$(mktemp -d) && mkdir -p $$tmp/machine $$tmp/home/.mono/registry && \
-	cp -r stubs/registry/LocalMachine $$tmp/machine/ && \
+	cp -r stubs/registry/LocalMachine $$tmp/machine/ && cp -r stubs/registry/CurrentUser $$tmp/home/.mono/registry/ && \
 	UNITINFO_MACHINE=$(CURDIR)/stubs/machine.ini MONO_REGISTRY_PATH=$$tmp/machine HOME=$$tmp/home mono example/bin/Debug/net48/Example.exe; \
 	rc=$$?; rm -rf $$tmp; exit $$rc

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Microsoft.Win32;
 using Xunit;
 
 public class SoftwareTests
@@ -46,5 +47,45 @@ public class SoftwareTests
             "Query_SW_BIOSECInfo").product_software_subject;
         Assert.Equal(("N32ET76W (1.52 )", "LENOVO", new DateTime(2022, 3, 1)), (sw.bios_info.version, sw.bios_info.vendor, sw.bios_info.release_date));
         Assert.Equal(("1.31", "LENOVO", new DateTime(2022, 3, 1)), (sw.ec_info.version, sw.ec_info.vendor, sw.ec_info.release_date));
+    }
+
+    [Fact]
+    public void OSInfo_reads_the_version_key_and_leaves_os_info_unset_without_it()
+    {
+        const string Key = "SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion";
+        Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+        Assert.Null(Machine.Run("", "Query_SW_OSInfo").product_software_subject.os_info);
+
+        var version = Registry.LocalMachine.CreateSubKey(Key);
+        version.SetValue("ProductName", "Windows 10 Pro");
+        version.SetValue("EditionID", "Professional");
+        version.SetValue("BuildBranch", "vb_release");
+        version.SetValue("CurrentBuildNumber", "19045");
+        version.SetValue("UBR", 3693);
+        var sw = Machine.Run("", "Query_SW_OSInfo").product_software_subject;
+        Assert.Equal(("Windows 10 Pro", "Professional", "vb", "19045.3693"),
+            (sw.os_info.windows_series, sw.os_info.windows_version, sw.os_version_info.os_code_name, sw.os_version_info.os_build_version));
+    }
+
+    [Fact]
+    public void AppInfo_lists_named_programs_of_both_views_once()
+    {
+        void Program(string view, string key, string name, string publisher)
+        {
+            var program = Registry.LocalMachine.CreateSubKey($"SOFTWARE\\{view}Microsoft\\Windows\\CurrentVersion\\Uninstall\\{key}");
+            program.SetValue("DisplayVersion", "1.0");
+            if (name != null)
+                program.SetValue("DisplayName", name);
+            if (publisher != null)
+                program.SetValue("Publisher", publisher);
+        }
+        Program("", "7zip", "7-Zip", "Igor Pavlov");
+        Program("", "update", null, "Microsoft");
+        Program("", "shared", "Shared Runtime", null);
+        Program("WOW6432Node\\", "shared32", "Shared Runtime", "Vendor");
+        Program("WOW6432Node\\", "npp", "Notepad++", "Notepad++ Team");
+        var apps = Machine.Run("", "Query_SW_AppInfo").product_software_subject.app_info;
+        Assert.Equal(new[] { "7-Zip", "Notepad++", "Shared Runtime" }, apps.Select(x => x.name).OrderBy(x => x));
+        Assert.Equal(("1.0", ""), apps.Where(x => x.name == "Shared Runtime").Select(x => (x.version, x.vendor)).Single());
     }
 }
