@@ -23,7 +23,7 @@ static class MachineFile
                 if (string.Equals(line.Substring(1, line.Length - 2), section, StringComparison.OrdinalIgnoreCase))
                     found.Add(current = new Dictionary<string, string>());
             }
-            else if (current != null && line.Contains("=") && !line.StartsWith(";"))
+            else if (current != null && line.Contains("="))
             {
                 int eq = line.IndexOf('=');
                 current[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GARVERA.UnitInfo;
@@ -11,8 +10,6 @@ using Xunit;
 
 static class Machine
 {
-    public static readonly List<string> Log = new List<string>();
-
     /// <summary>Points the stand-ins at a machine file holding <paramref name="ini"/>.</summary>
     public static void Use(string ini)
     {
@@ -25,7 +22,7 @@ static class Machine
     public static UnitDataSet Run(string ini, params string[] collectors)
     {
         Use(ini);
-        return new UnitInfoHelper(Log.Add).GetInfo(collectors.ToDictionary(x => x, x => true), true, false);
+        return new UnitInfoHelper().GetInfo(collectors.ToDictionary(x => x, x => true), true, false);
     }
 
     /// <summary>One WMI instance of root\cimv2.</summary>

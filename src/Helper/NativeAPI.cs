@@ -29,7 +29,7 @@ namespace GARVERA.UnitInfo.Helper
         public string DeviceKey;
     }
     /// <summary>DEVMODEW (220 bytes); only the fields read here are named.</summary>
-    [StructLayout(LayoutKind.Explicit, Size = 220, CharSet = CharSet.Unicode)]
+    [StructLayout(LayoutKind.Explicit, Size = 220)]
     public struct DEVMODE
     {
         [FieldOffset(68)]
