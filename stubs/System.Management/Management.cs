@@ -23,7 +23,7 @@ namespace System.Management
             return bool.TryParse(value, out var flag) ? (object)flag : value;
         }
     }
-    public class ManagementObjectCollection : IEnumerable, IDisposable
+    public class ManagementObjectCollection : IEnumerable
     {
         private readonly List<ManagementBaseObject> Objects;
         internal ManagementObjectCollection(List<ManagementBaseObject> objects)
@@ -31,9 +31,6 @@ namespace System.Management
             Objects = objects;
         }
         public IEnumerator GetEnumerator() => Objects.GetEnumerator();
-        public void Dispose()
-        {
-        }
     }
     public class ManagementObjectSearcher : IDisposable
     {
