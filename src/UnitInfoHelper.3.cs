@@ -53,6 +53,14 @@ namespace GARVERA.UnitInfo
         public UnitDataSet GetInfo(Dictionary<string, bool> Featrue, bool StrictMode, bool SuppressExp)
         {
             Dictionary<string, bool> FeatrueEx = Featrue ?? new Dictionary<string, bool>();
+            // Each call fills a fresh data set, so a repeated call does not add to the lists and
+            // totals that the call before it left.
+            this.UnitInfo = new UnitDataSet()
+            {
+                product_hardware_subject = new HWInfo(),
+                product_software_subject = new SWInfo(),
+                test_machine_setting = new ExtraInfo()
+            };
             // Default exclusions become false entries unless the caller already set that name, so
             // a caller's true overrides them.
             DefaultExcludeList.Split(';')?.ToList().ForEach(x =>

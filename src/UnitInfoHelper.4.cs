@@ -68,8 +68,7 @@ namespace GARVERA.UnitInfo
             }
             this.UnitInfo.product_hardware_subject.ram_info?.ForEach(x => 
             {
-                // Total is a sum of whole GiB values. Repeated runs add to the existing total
-                // rather than replacing it.
+                // Total is a sum of whole GiB values.
                 this.UnitInfo.test_machine_setting.ram_total_capacity += x.ram_capacity;
                 // Frequency 0 counts as unset, so the first nonzero speed seeds the minimum. A
                 // later module reporting 0 still lowers it to 0.

@@ -61,10 +61,8 @@ namespace GARVERA.UnitInfo
                 string PNPClass = Mo?.GetPropertyValue("PNPClass")?.ToString();
                 if (!string.IsNullOrWhiteSpace(PNPClass) && DeviceInitDispatcher.ContainsKey(PNPClass))
                 {
-                    // Manufacturer, Description and PNPDeviceID are read without null checks, so a
-                    // matched device missing any of them throws and ends the whole PNP pass for
-                    // that run.
-                    DeviceInitDispatcher?[PNPClass]((Mo["Manufacturer"]).ToString(), Mo["Description"].ToString(), Mo["PNPDeviceID"].ToString());
+                    // A missing Manufacturer or Description is handed on as null.
+                    DeviceInitDispatcher?[PNPClass](Mo["Manufacturer"]?.ToString(), Mo["Description"]?.ToString(), Mo["PNPDeviceID"].ToString());
                 }
             });
         }
@@ -300,7 +298,7 @@ namespace GARVERA.UnitInfo
                     device_description = MO["FriendlyName"].ToString(),
                     device_interface_key = Enum.TryParse<StorageInterface>(MO["BusType"].ToString(), out var tmp_) ? tmp_ : StorageInterface.Unknown,
                     raw_device_capacity = long.TryParse(MO["Size"].ToString(), out long tmp__) ? tmp__ : 0L,
-                    PhysicalLocation = MO["PhysicalLocation"].ToString(),
+                    PhysicalLocation = MO["PhysicalLocation"]?.ToString() ?? "",
                 });
             });
             // Second pass fills in path, system flag and spin rate by matching MSFT_Disk.Location

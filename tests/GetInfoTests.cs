@@ -6,7 +6,7 @@ using Xunit;
 public class GetInfoTests
 {
     const string Cpu = "[root\\cimv2:Win32_Processor]\nManufacturer=GenuineIntel\n";
-    // A matched PNP device without Manufacturer makes Query_HW_EnumPNPDevice throw.
+    // A matched PNP device without PNPDeviceID makes Query_HW_EnumPNPDevice throw.
     const string BrokenPnp = "[root\\cimv2:Win32_PnPEntity]\nPNPClass=MEDIA\n";
 
     [Fact]
@@ -36,5 +36,19 @@ public class GetInfoTests
 
         var thrown = Assert.Throws<NullReferenceException>(() => new UnitInfoHelper().GetInfo(map, true, false));
         Assert.Contains("Query_HW_EnumPNPDevice", thrown.StackTrace);
+    }
+
+    [Fact]
+    public void A_second_call_on_one_helper_starts_from_an_empty_data_set()
+    {
+        Machine.Use(Machine.Wmi("Win32_PhysicalMemory", "Manufacturer=Samsung", "Description=Physical Memory", "Speed=3200", "Capacity=8589934592") +
+            Machine.Wmi("Win32_QuickFixEngineering", "HotFixID=KB5012170", "Description=Security Update"));
+        var map = new Dictionary<string, bool> { ["Query_HW_RAMInfo"] = true, ["Query_Ext_RAM"] = true, ["Query_SW_QFEInfo"] = true };
+        var helper = new UnitInfoHelper();
+        helper.GetInfo(map, true, false);
+        var info = helper.GetInfo(map, true, false);
+        Assert.Equal(8, info.test_machine_setting.ram_total_capacity);
+        Assert.Single(info.product_hardware_subject.ram_info);
+        Assert.Single(info.product_software_subject.hotfix_info);
     }
 }

@@ -20,11 +20,12 @@ public class HardwareTests
             Pnp("Biometric", "USB\\VID_06CB") + Pnp("Biometric", "ROOT\\WINBIO") +
             Pnp("Mouse", "ACPI\\ELAN0672") + Pnp("Mouse", "HID\\VID_17EF") +
             Pnp("Display", "PCI\\VEN_8086&DEV_9A49") + Pnp("Display", "SWD\\REMOTEDISPLAY") +
-            Pnp("Keyboard", "ACPI\\PNP0303") + Pnp("camera", "USB\\VID_0001"),
+            Pnp("Keyboard", "ACPI\\PNP0303") + Pnp("camera", "USB\\VID_0001") +
+            Machine.Wmi("Win32_PnPEntity", "PNPClass=Camera", "PNPDeviceID=USB\\VID_5986"),
             "Query_HW_EnumPNPDevice").product_hardware_subject;
         Assert.Equal("HDAUDIO\\FUNC_01", Assert.Single(hw.audio_info).device_instanced_path);
         Assert.Equal("USB\\VID_8087", Assert.Single(hw.bluetooth_info).device_instanced_path);
-        Assert.Equal(new[] { "Camera", "Image" }, hw.camera_info.Select(x => x.device_description));
+        Assert.Equal(new[] { "Camera", "Image", null }, hw.camera_info.Select(x => x.device_description));
         Assert.Equal(new[] { "MTD", "SmartCardReader" }, hw.cardreader_info.Select(x => x.device_description));
         Assert.Equal("USB\\VID_06CB", Assert.Single(hw.fingerprint_info).device_instanced_path);
         Assert.Equal("ACPI\\ELAN0672", Assert.Single(hw.touchpad_info).device_instanced_path);
@@ -86,16 +87,18 @@ public class HardwareTests
         var hw = Machine.Run(
             Storage + "MSFT_PhysicalDisk]\nDeviceId=0\nManufacturer=\nFriendlyName=SAMSUNG MZVLB512\nMediaType=4\nBusType=17\nSize=512110190592\nPhysicalLocation=Bus 0\nSpindleSpeed=0\n" +
             Storage + "MSFT_PhysicalDisk]\nDeviceId=1\nManufacturer=Seagate\nFriendlyName=ST1000LM035\nMediaType=3\nBusType=11\nSize=1000204886016\nPhysicalLocation=Bus 1\nSpindleSpeed=5400\n" +
+            Storage + "MSFT_PhysicalDisk]\nDeviceId=2\nFriendlyName=Msft Virtual Disk\nMediaType=0\nBusType=15\nSize=0\n" +
             Storage + "MSFT_Disk]\nNumber=1\nLocation=Bus 1\nPath=\\\\?\\scsi#disk&ven_st#4&3c4d#{53f56307}\nIsSystem=False\n" +
             Storage + "MSFT_Disk]\nNumber=0\nLocation=Bus 0\nPath=\\\\?\\scsi#disk&ven_nvme#4&1a2b#{53f56307}\nIsSystem=True\n",
             "Query_HW_DiskInfo").product_hardware_subject;
-        Assert.Equal(2, hw.disk_info.Count);
+        Assert.Equal(3, hw.disk_info.Count);
         var ssd = hw.disk_info[0];
         Assert.Equal(("SAMSUNG MZVLB512", StorageType.SSD, StorageInterface.NVMe, 512110190592L, "scsi\\disk&ven_nvme\\4&1a2b\\{53f56307}", IsPrimeStorage.Yes, 0),
             (ssd.vendor, ssd.disk_type_key, ssd.device_interface_key, ssd.raw_device_capacity, ssd.device_instanced_path, ssd.location, ssd.disk_prm));
         var hdd = hw.disk_info[1];
         Assert.Equal(("Seagate", StorageType.HDD, StorageInterface.SATA, IsPrimeStorage.No, 5400),
             (hdd.vendor, hdd.disk_type_key, hdd.device_interface_key, hdd.location, hdd.disk_prm));
+        Assert.Equal(("Msft Virtual Disk", "", (string)null), (hw.disk_info[2].vendor, hw.disk_info[2].PhysicalLocation, hw.disk_info[2].device_instanced_path));
     }
 
     [Fact]
