@@ -62,9 +62,9 @@ namespace GARVERA.UnitInfo
                         name = devName,
                         vendor = Mo["Manufacturer"].ToString(),
                         digital_signature = isSigned,
-                        release_date = DateTimeHelper.ConvertToDateTime(Mo["DriverDate"].ToString().Split('.')[0], "yyyyMMddhhmmss"),
+                        release_date = DateTimeHelper.ConvertToDateTime((Mo["DriverDate"]?.ToString() ?? "").Split('.')[0], "yyyyMMddhhmmss"),
                         version = Mo["DriverVersion"].ToString(),
-                        whql = isSigned && Mo["Signer"].ToString().StartsWith("Microsoft Windows", StringComparison.OrdinalIgnoreCase)
+                        whql = isSigned && (Mo["Signer"]?.ToString() ?? "").StartsWith("Microsoft Windows", StringComparison.OrdinalIgnoreCase)
                     });
                 }
             });

@@ -163,19 +163,21 @@ namespace GARVERA.UnitInfo
                 uma_hwid = UMAHWID_SB.ToString();
             var Text_File_path = Path.GetTempFileName();
             OutputInfoHandler?.Invoke("Export GPU Info to -> " + Text_File_path);
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo()
+            using (var GPUZProcess = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo()
             {
                 FileName = GPUZ,
                 Arguments = "-dump \"" + Text_File_path + "\"",
                 WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden,
                 CreateNoWindow = true
-            }).WaitForExit();
+            }))
+                GPUZProcess.WaitForExit();
             // Short pause after the process exits, before the dump file is read.
             System.Threading.Thread.Sleep(500);
             var xmlDoc = new System.Xml.XmlDocument();
             // No resolver, so external entities and DTDs in the dump are not fetched.
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(Text_File_path);
+            File.Delete(Text_File_path);
             var xmlNodes = xmlDoc.SelectNodes("/gpuz_dump/card");
             if (xmlNodes == null || xmlNodes.Count <= 0)
                 return;
@@ -209,10 +211,9 @@ namespace GARVERA.UnitInfo
         {
             var TempFile = Path.GetTempFileName();
             // Waits up to 600000 ms (10 minutes) for DxDiag to write its XML report.
-            System.Diagnostics.Process.Start("DxDiag.exe", "/whql:on /x " + TempFile).WaitForExit(600000);
-            // GetTempFileName already creates the file, so this check passes even if DxDiag wrote
-            // nothing; Load then gets an empty file.
-            if (!File.Exists(TempFile)) return;
+            System.Diagnostics.Process.Start("DxDiag.exe", "/whql:on /x \"" + TempFile + "\"").WaitForExit(600000);
+            // GetTempFileName already creates the file, so it is empty when DxDiag wrote nothing.
+            if (!File.Exists(TempFile) || new FileInfo(TempFile).Length == 0) return;
             LoadXmlData(TempFile);
         }
         void LoadXmlData(string XmlFile)
