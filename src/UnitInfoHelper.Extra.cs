@@ -16,16 +16,16 @@ namespace GARVERA.UnitInfo
         void InitExtraInfo()
         {
             this.UnitInfo.test_machine_setting = new ExtraInfo();
-            RegCollectorHandlderDelegate(Query_Ext_ExtraCPU);
+            RegCollectorHandlerDelegate(Query_Ext_ExtraCPU);
             // TjMax is excluded by default and runs only when the caller maps its method name to
             // true.
             AppendToDefaultExcludeList(nameof(Query_Ext_TjMax));
-            RegCollectorHandlderDelegate(Query_Ext_TjMax);
-            RegCollectorHandlderDelegate(Query_Ext_DPI);
-            RegCollectorHandlderDelegate(Query_Ext_PowerPlan);
-            RegCollectorHandlderDelegate(Query_Ext_RAM);
-            RegCollectorHandlderDelegate(Query_Ext_PreloadInfo);
-            RegCollectorHandlderDelegate(Query_Ext_ProductInfo);
+            RegCollectorHandlerDelegate(Query_Ext_TjMax);
+            RegCollectorHandlerDelegate(Query_Ext_DPI);
+            RegCollectorHandlerDelegate(Query_Ext_PowerPlan);
+            RegCollectorHandlerDelegate(Query_Ext_RAM);
+            RegCollectorHandlerDelegate(Query_Ext_PreloadInfo);
+            RegCollectorHandlerDelegate(Query_Ext_ProductInfo);
         }
 
         private void Query_Ext_ExtraCPU()

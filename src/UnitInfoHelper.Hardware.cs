@@ -39,16 +39,16 @@ namespace GARVERA.UnitInfo
             };
             // Registration order is run order. The PNP scan must run before the GPU dump because
             // the dump clears gpu_info and replaces the PCI display entries the scan added.
-            RegCollectorHandlderDelegate(Query_HW_EnumPNPDevice);
-            RegCollectorHandlderDelegate(Query_HW_CPUInfo);
-            RegCollectorHandlderDelegate(Query_HW_NetWorkInfo);
-            RegCollectorHandlderDelegate(Query_HW_RAMInfo);
-            RegCollectorHandlderDelegate(Query_HW_DiskInfo);
-            RegCollectorHandlderDelegate(Query_HW_MonitorInfo);
-            RegCollectorHandlderDelegate(Query_HW_BatteryInfo);
+            RegCollectorHandlerDelegate(Query_HW_EnumPNPDevice);
+            RegCollectorHandlerDelegate(Query_HW_CPUInfo);
+            RegCollectorHandlerDelegate(Query_HW_NetWorkInfo);
+            RegCollectorHandlerDelegate(Query_HW_RAMInfo);
+            RegCollectorHandlerDelegate(Query_HW_DiskInfo);
+            RegCollectorHandlerDelegate(Query_HW_MonitorInfo);
+            RegCollectorHandlerDelegate(Query_HW_BatteryInfo);
             // Kept last among the hardware collectors so its gpu_info result is the one left when
             // it succeeds; when the tool is absent, the PNP entries stay.
-            RegCollectorHandlderDelegate(Query_HW_DisplayInfo_GPUZ);
+            RegCollectorHandlerDelegate(Query_HW_DisplayInfo_GPUZ);
 
         }
         string GPUZ => Path.Combine(DllDir, "GPU.exe");

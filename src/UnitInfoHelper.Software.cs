@@ -11,12 +11,12 @@ namespace GARVERA.UnitInfo
         {
             this.UnitInfo.product_software_subject = new SWInfo();
             // Registration order is run order within the shared collector list.
-            RegCollectorHandlderDelegate(Query_SW_OSInfo);
-            RegCollectorHandlderDelegate(Query_SW_DriverInfo);
-            RegCollectorHandlderDelegate(Query_SW_AppInfo);
-            RegCollectorHandlderDelegate(Query_SW_QFEInfo);
-            RegCollectorHandlderDelegate(Query_SW_FWInfo);
-            RegCollectorHandlderDelegate(Query_SW_BIOSECInfo);
+            RegCollectorHandlerDelegate(Query_SW_OSInfo);
+            RegCollectorHandlerDelegate(Query_SW_DriverInfo);
+            RegCollectorHandlerDelegate(Query_SW_AppInfo);
+            RegCollectorHandlerDelegate(Query_SW_QFEInfo);
+            RegCollectorHandlerDelegate(Query_SW_FWInfo);
+            RegCollectorHandlerDelegate(Query_SW_BIOSECInfo);
         }
         void Query_SW_OSInfo()
         {

@@ -11,7 +11,7 @@ namespace GARVERA.UnitInfo
     public partial class UnitInfoHelper : UnitInfoExtHelper, IDisposable
     {
         /**
-         * /// <para name="Featrue"> Callback Function with value can bypass default exclude list. False = Skip, True = Enfoce Query. </para>
+         * /// <para name="Featrue"> Callback Function with value can bypass default exclude list. False = Skip, True = Enforce Query. </para>
          * 
          * **/
 
@@ -24,7 +24,7 @@ namespace GARVERA.UnitInfo
         public UnitDataSet UnitInfo { get; private set; }
         readonly string DllDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         private readonly Action<string> OutputInfoHandler;
-        private Action DisposeHanlder;
+        private Action DisposeHandler;
         public UnitInfoHelper()
         {
             // The data set must exist before the Init methods, which assign their subsections into
@@ -42,17 +42,17 @@ namespace GARVERA.UnitInfo
         }
         private List<Action> CollectorSet = new List<Action>();
         private string DefaultExcludeList { get; set; } = "";
-        private void AppendToDefaultExcludeList(string Featrue)
+        private void AppendToDefaultExcludeList(string Feature)
         {
             // Names are joined with a trailing ';', so splitting the list gives an empty entry as
             // well.
-            DefaultExcludeList += Featrue + ";";
+            DefaultExcludeList += Feature + ";";
         }
         public UnitDataSet GetInfo() =>
             GetInfo(null, false, false);
         public UnitDataSet GetInfo(Dictionary<string, bool> Featrue, bool StrictMode, bool SuppressExp)
         {
-            Dictionary<string, bool> FeatrueEx = Featrue ?? new Dictionary<string, bool>();
+            Dictionary<string, bool> FeatureEx = Featrue ?? new Dictionary<string, bool>();
             // Each call fills a fresh data set, so a repeated call does not add to the lists and
             // totals that the call before it left.
             this.UnitInfo = new UnitDataSet()
@@ -65,8 +65,8 @@ namespace GARVERA.UnitInfo
             // a caller's true overrides them.
             DefaultExcludeList.Split(';')?.ToList().ForEach(x =>
             {
-                if (!FeatrueEx.ContainsKey(x))
-                    FeatrueEx[x] = false;
+                if (!FeatureEx.ContainsKey(x))
+                    FeatureEx[x] = false;
             });
             foreach (Action x in CollectorSet)
             {
@@ -75,8 +75,8 @@ namespace GARVERA.UnitInfo
                     var name = x.Method.Name;
                     // Runs a collector when its name is mapped to true, or when it is unmapped and
                     // StrictMode is off. In strict mode only names set to true run.
-                    if ((FeatrueEx.ContainsKey(name) && FeatrueEx[name]) ||
-                        !FeatrueEx.ContainsKey(name) && !StrictMode)
+                    if ((FeatureEx.ContainsKey(name) && FeatureEx[name]) ||
+                        !FeatureEx.ContainsKey(name) && !StrictMode)
                     {
                         OutputInfoHandler?.Invoke("Invoke InfoQuery Function: " + name);
                         x?.Invoke();
@@ -98,9 +98,9 @@ namespace GARVERA.UnitInfo
         }
         public void Dispose()
         {
-            DisposeHanlder?.Invoke();
+            DisposeHandler?.Invoke();
         }
-        void RegCollectorHandlderDelegate(Action InfoCollector)
+        void RegCollectorHandlerDelegate(Action InfoCollector)
         {
             if (InfoCollector == null)
                 return;
@@ -108,8 +108,8 @@ namespace GARVERA.UnitInfo
             if (!CollectorSet.Contains(InfoCollector))
                 CollectorSet.Add(InfoCollector);
         }
-        void RegDisposeHanlderDelegate(Action DispHanlder) =>
-            DisposeHanlder += DispHanlder;
+        void RegDisposeHandlerDelegate(Action DispHandler) =>
+            DisposeHandler += DispHandler;
 
     }
 }
