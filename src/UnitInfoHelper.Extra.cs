@@ -103,7 +103,7 @@ namespace GARVERA.UnitInfo
                     }
                     else
                     {
-                        this.UnitInfo.test_machine_setting.power_slider_ac = OverlayPw[0] == null ? "Unknown" : OverlayPw[0].Name; ;
+                        this.UnitInfo.test_machine_setting.power_slider_ac = OverlayPw[0] == null ? "Unknown" : OverlayPw[0].Name;
                         this.UnitInfo.test_machine_setting.power_slider_dc = pwOpt.PowerSlider;
                     }
                 }
@@ -111,25 +111,25 @@ namespace GARVERA.UnitInfo
         }
         void Query_Ext_PreloadInfo()
         {
-            string Aodstat_path = $@"C:\Windows\AODSTAT.DAT";
+            string Aodstat_path = @"C:\Windows\AODSTAT.DAT";
             if (!File.Exists(Aodstat_path))
                 return;
             using (StreamReader sr = new StreamReader(Aodstat_path))
             {
                 // Stops after two fields have been filled. Only the first matching line for each
                 // field is used.
-                int fycnt = 2;
-                while (!sr.EndOfStream && fycnt > 0)
+                int fieldsLeft = 2;
+                while (!sr.EndOfStream && fieldsLeft > 0)
                 {
                     string line = sr.ReadLine();
                     if ((line.Contains("* Report =") || line.Contains("* Preload =")) && string.IsNullOrWhiteSpace(this.UnitInfo.test_machine_setting.preload_version))
                     {
-                        fycnt--;
+                        fieldsLeft--;
                         this.UnitInfo.test_machine_setting.preload_version = line.Split('=')[1].Trim();
                     }
                     else if (line.Contains("* Language =") && string.IsNullOrWhiteSpace(this.UnitInfo.test_machine_setting.preload_language))
                     {
-                        fycnt--;
+                        fieldsLeft--;
                         // Takes the text after the first '=' and removes every "1." from it.
                         this.UnitInfo.test_machine_setting.preload_language = line.Split('=')[1].Replace("1.", "").Trim();
                     }

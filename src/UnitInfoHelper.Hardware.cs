@@ -105,14 +105,13 @@ namespace GARVERA.UnitInfo
                     if (!PNPText.StartsWith("USB", StringComparison.OrdinalIgnoreCase) &&
                     !PNPText.StartsWith("PCI", StringComparison.OrdinalIgnoreCase))
                         return;
-                    var _nw_ite = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
-                    foreach (var ite in _nw_ite)
+                    foreach (var nic in NetworkInterface.GetAllNetworkInterfaces())
                     {
                         // Interface Id and WMI GUID are compared by prefix, ignoring case, to link
                         // the WMI record to its interface type.
-                        if (ite.Id.StartsWith(MO["GUID"].ToString(), StringComparison.OrdinalIgnoreCase))
+                        if (nic.Id.StartsWith(MO["GUID"].ToString(), StringComparison.OrdinalIgnoreCase))
                         {
-                            switch (ite.NetworkInterfaceType)
+                            switch (nic.NetworkInterfaceType)
                             {
                                 case NetworkInterfaceType.Ethernet:
                                 case NetworkInterfaceType.Ethernet3Megabit:
@@ -173,7 +172,7 @@ namespace GARVERA.UnitInfo
                 GPUZProcess.WaitForExit();
             // Short pause after the process exits, before the dump file is read.
             System.Threading.Thread.Sleep(500);
-            var xmlDoc = new System.Xml.XmlDocument();
+            var xmlDoc = new XmlDocument();
             // No resolver, so external entities and DTDs in the dump are not fetched.
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(Text_File_path);
@@ -218,7 +217,7 @@ namespace GARVERA.UnitInfo
         }
         void LoadXmlData(string XmlFile)
         {
-            var xmlDoc = new System.Xml.XmlDocument();
+            var xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(XmlFile);
             var xmlNodes = xmlDoc.SelectNodes("/DxDiag/DisplayDevices/DisplayDevice");
@@ -283,8 +282,8 @@ namespace GARVERA.UnitInfo
                 {
                     vendor = MO?["Manufacturer"].ToString(),
                     device_description = MO?["Description"].ToString(),
-                    ram_frequency = int.TryParse(MO?["Speed"].ToString(), out int tmp) ? tmp : 0,
-                    ram_capacity = (int)(long.TryParse(MO?["Capacity"].ToString(), out long tmp_) ? tmp_ / 1024 / 1024 / 1024 : 0)
+                    ram_frequency = int.TryParse(MO?["Speed"].ToString(), out int speed) ? speed : 0,
+                    ram_capacity = (int)(long.TryParse(MO?["Capacity"].ToString(), out long capacity) ? capacity / 1024 / 1024 / 1024 : 0)
                 });
             });
         }
@@ -295,10 +294,10 @@ namespace GARVERA.UnitInfo
                 this.UnitInfo.product_hardware_subject.disk_info.Add(new DiskInfo()
                 {
                     vendor = string.IsNullOrWhiteSpace(MO["Manufacturer"]?.ToString()) ? MO["FriendlyName"]?.ToString() : MO["Manufacturer"].ToString(),
-                    disk_type_key = Enum.TryParse<StorageType>(MO["MediaType"].ToString(), out var tmp) ? tmp : StorageType.Unknown,
+                    disk_type_key = Enum.TryParse<StorageType>(MO["MediaType"].ToString(), out var mediaType) ? mediaType : StorageType.Unknown,
                     device_description = MO["FriendlyName"].ToString(),
-                    device_interface_key = Enum.TryParse<StorageInterface>(MO["BusType"].ToString(), out var tmp_) ? tmp_ : StorageInterface.Unknown,
-                    raw_device_capacity = long.TryParse(MO["Size"].ToString(), out long tmp__) ? tmp__ : 0L,
+                    device_interface_key = Enum.TryParse<StorageInterface>(MO["BusType"].ToString(), out var busType) ? busType : StorageInterface.Unknown,
+                    raw_device_capacity = long.TryParse(MO["Size"].ToString(), out long size) ? size : 0L,
                     PhysicalLocation = MO["PhysicalLocation"]?.ToString() ?? "",
                 });
             });
@@ -374,12 +373,12 @@ namespace GARVERA.UnitInfo
             // many.
             int BattCnt = 4;
             IntPtr pBat = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(BatInfo)) * BattCnt);
-            int BattFyCnt = GetBatteryInfoEx(pBat, BattCnt);
-            for (int i = 0; i < BattFyCnt; i++)
+            int BattFilledCnt = GetBatteryInfoEx(pBat, BattCnt);
+            for (int i = 0; i < BattFilledCnt; i++)
             {
                 // Address of record i: the buffer start plus i times the record size.
-                IntPtr catpr = new IntPtr(pBat.ToInt64() + Marshal.SizeOf(typeof(BatInfo)) * i);
-                BatInfo Batterystruct = (BatInfo)Marshal.PtrToStructure(catpr, typeof(BatInfo));
+                IntPtr BatPtr = new IntPtr(pBat.ToInt64() + Marshal.SizeOf(typeof(BatInfo)) * i);
+                BatInfo Batterystruct = (BatInfo)Marshal.PtrToStructure(BatPtr, typeof(BatInfo));
                 this.UnitInfo.product_hardware_subject.battery_info.Add(new BatteryInfo()
                 {
                     vendor = Batterystruct.Manufacture,

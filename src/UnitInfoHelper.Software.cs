@@ -136,12 +136,12 @@ namespace GARVERA.UnitInfo
         }
         void RegQuery(RegistryHive HKey, RegistryView RegView, string SubKey, Action<RegistryKey> Callback)
         {
-            using (RegistryKey regKeyHKLM = RegistryKey.OpenBaseKey(HKey, RegView))
+            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(HKey, RegView))
             {
-                using (RegistryKey PresentkeyFolder = regKeyHKLM.OpenSubKey(SubKey))
+                using (RegistryKey key = baseKey.OpenSubKey(SubKey))
                 {
                     // A missing subkey is passed as null, so callbacks must handle null.
-                    Callback?.Invoke(PresentkeyFolder);
+                    Callback?.Invoke(key);
                 }
             }
         }
@@ -149,15 +149,15 @@ namespace GARVERA.UnitInfo
         {
             if (RegKey == null)
                 return;
-            foreach (string fulSoftName in RegKey.GetSubKeyNames())
+            foreach (string subKeyName in RegKey.GetSubKeyNames())
             {
-                using (RegistryKey tvTemp3 = RegKey.OpenSubKey(fulSoftName))
+                using (RegistryKey appKey = RegKey.OpenSubKey(subKeyName))
                 {
                     try
                     {
-                        string name = tvTemp3.GetValue("DisplayName", "").ToString().Trim();
-                        string versionvalue = tvTemp3.GetValue("DisplayVersion", "").ToString().Trim();
-                        string vendorvalue = tvTemp3.GetValue("Publisher")?.ToString().Trim() ?? "";
+                        string name = appKey.GetValue("DisplayName", "").ToString().Trim();
+                        string versionvalue = appKey.GetValue("DisplayVersion", "").ToString().Trim();
+                        string vendorvalue = appKey.GetValue("Publisher")?.ToString().Trim() ?? "";
                         // Entries without a display name are skipped, as are duplicates (exact,
                         // case-sensitive name match) against entries already collected.
                         if (string.IsNullOrWhiteSpace(name) ||  this.UnitInfo.product_software_subject.app_info.Exists(x=>x.name.Equals(name)))
